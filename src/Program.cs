@@ -40,20 +40,19 @@ namespace FbAliasChange
       {
         return (0);
       }
-      // The file name is appended with no separator, so the registry value must end with one.
-      var fi = new FileInfo(di.FullName + "aliases.conf");
+      var fi = new FileInfo(Path.Combine(di.FullName, "aliases.conf"));
       if (!fi.Exists)
       {
         return (0);
       }
-      var content = File.ReadAllLines(fi.FullName);
+      var content = File.ReadAllLines(fi.FullName, Encoding.GetEncoding(1251));
       var newContent = new List<string>();
       var aliasFound = false;
       foreach (var lineText in content)
       {
-        // For args "shop" and "D:\s.fdb", the line "shopdb = old" becomes "shopdb = D:\s.fdb", and
-        // every line starting with that prefix is replaced.
-        if (lineText.StartsWith(args[0] + "db"))
+        // For args "shop" and "D:\s.fdb", the line "shopdb = old" becomes "shopdb = D:\s.fdb"; only
+        // the line whose alias name, trimmed, is exactly that is replaced.
+        if (lineText.Split('=')[0].Trim() == args[0] + "db")
         {
           newContent.Add(args[0] + "db = " + args[1]);
           aliasFound = true;
