@@ -8,12 +8,11 @@ namespace FbAliasChange.Tests
 {
   public class ProgramTests
   {
-    static readonly Encoding Cp1251;
+    static readonly Encoding Cp1251 = Encoding.GetEncoding(1251);
 
     static ProgramTests()
     {
       Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", NewFolder());
-      Cp1251 = Encoding.GetEncoding(1251);
     }
 
     static string NewFolder()
