@@ -15,6 +15,10 @@ namespace FbAliasChange
   {
     static int Main(string[] args)
     {
+      if (args.Length < 2)
+      {
+        return (0);
+      }
       RegistryKey key;
       try
       {
@@ -31,6 +35,7 @@ namespace FbAliasChange
         return (0);
       }
       var instancePath = (string)key.GetValue("DefaultInstance");
+      key.Close();
       if (string.IsNullOrEmpty(instancePath))
       {
         return (0);
